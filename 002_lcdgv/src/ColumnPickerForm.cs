@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace lcdgv
+{
+	internal sealed partial class ColumnPickerForm : Form
+	{
+		private LCGrid grid;
+
+		private System.ComponentModel.IContainer components;
+
+		private ToolStrip toolStrip;
+
+		private ToolStripButton toolStripButton1;
+
+		private ToolStripButton toolStripButton2;
+
+		private CheckedListBox checkedListBox;
+
+		private int indexValue;
+
+		private List<string> columns;
+
+		/// <summary>
+		/// The index is applied before the column list, and both only after the controls exist.
+		/// </summary>
+		public ColumnPickerForm(LCGrid grid, int index, List<string> columns)
+		{
+			this.InitializeComponent();
+			this.grid = grid;
+			this.Setup(index);
+			this.Setup(columns);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			// Only managed disposal releases the designer container; base disposal runs in every
+			// case.
+			bool flag = disposing && this.components != null;
+			if (flag)
+			{
+				this.components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+        /// <summary>
+        /// 컬럼별로 구분짓기위해 별도로 struct를 생성하였다
+        /// </summary>
+        private struct ColumnCheckObject
+        {
+            private string m_name;
+
+            private string m_caption;
+
+            private int m_index;
+
+            public string Name
+            {
+                get
+                {
+                    return this.m_name;
+                }
+                set
+                {
+                    this.m_name = value;
+                }
+            }
+
+            public string Caption
+            {
+                get
+                {
+                    return this.m_caption;
+                }
+                set
+                {
+                    this.m_caption = value;
+                }
+            }
+
+            public int Index
+            {
+                get
+                {
+                    return this.m_index;
+                }
+                set
+                {
+                    this.m_index = value;
+                }
+            }
+        }
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+
+internal sealed class EntryContainer
+{
+    private sealed class EntryData
+    {
+        public bool IsEnabled;
+        public int Priority;
+        public string Title;
+        public int Rank;
+
+        public EntryData(bool isEnabled, int priority, string title, int rank)
+        {
+            IsEnabled = isEnabled;
+            Priority = priority;
+            Title = title;
+            Rank = rank;
+        }
+    }
+
+    public static class Selectors
+    {
+        static Func<EntryData, int> keySelector;
+    }
+}
+
+public sealed class EntryCollection : List<KeyedEntry>
+{
+    /// <summary>
+    /// Returns the first entry whose key equals the lowercased key, so with duplicates the earliest
+    /// one wins.
+    /// </summary>
+    public KeyedEntry FindByKey(string key)
+    {
+        KeyedEntry entry = default;
+
+        // Only the search key is lowercased; stored keys are compared as they stand, so an entry
+        // whose key has capitals is never found. A null key throws here.
+        key = key.ToLower();
+
+        foreach (KeyedEntry item in this)
+        {
+            entry = item;
+            if (entry.Key == key)
+            {
+                return entry;
+            }
+        }
+        // Returns default, not the last item seen, when no key matches or the list is empty.
+        return default;
+    }
+}
