@@ -461,10 +461,10 @@ internal sealed class InstallerForm : Form
                 if (!String.IsNullOrEmpty(cMPNT))
                 {
                     flts = new string[3];
-                    flts[0] = String.Format("Code = {0}", Convert.ToInt32(cMPNT));
+                    flts[0] = String.Format("Same_Tags = {0}", Convert.ToInt32(cMPNT));
                     // Single quotes are doubled so the value can sit inside the quoted filter
                     // literal, e.g. O'Neil becomes 'O''Neil'.
-                    flts[1] = String.Format("Field = '{0}'", rw["iMFC"].ToString().Replace("'", "''"));
+                    flts[1] = String.Format("iMFC = '{0}'", rw["iMFC"].ToString().Replace("'", "''"));
                     flts[2] = StringTable.Get(-1006779801);
                     fltr = QueryRunner.FilterBuilder.Build(flts);
 

@@ -116,7 +116,7 @@ public sealed class QueryFilter : List<Clause>
                             {
                                 searchString.Append("not ");
                             }
-                            searchString.Append("like");
+                            searchString.Append("like '");
                             if (searchItem.QueryLogic == Operator.MatchLeft
                                 || searchItem.QueryLogic == Operator.NeMatchLeft
                                 || searchItem.QueryLogic == Operator.Match

@@ -45,6 +45,63 @@ namespace lcdgv
 			base.Dispose(disposing);
 		}
 
+		/// <summary>
+		/// Keeps the column to return to.
+		/// </summary>
+		private void Setup(int index)
+		{
+			this.indexValue = index;
+		}
+
+		/// <summary>
+		/// Keeps the columns that must stay visible and lists the grid's columns by caption,
+		/// checked when visible.
+		/// </summary>
+		private void Setup(List<string> columns)
+		{
+			this.columns = columns;
+			foreach (DataGridViewColumn dgc in this.grid.MainGrid.Columns)
+			{
+				ColumnCheckObject item = new ColumnCheckObject();
+				item.Name = dgc.Name;
+				item.Caption = dgc.HeaderText;
+				item.Index = dgc.Index;
+				this.checkedListBox.Items.Add(item, dgc.Visible);
+			}
+		}
+
+		/// <summary>
+		/// The column to return to.
+		/// </summary>
+		public int af()
+		{
+			return this.indexValue;
+		}
+
+		private void CheckedListBoxItemCheck(object sender, ItemCheckEventArgs e)
+		{
+			// A column that must stay visible can't be unchecked.
+			bool flag = e.NewValue == CheckState.Unchecked && this.columns.Contains(((ColumnCheckObject)this.checkedListBox.Items[e.Index]).Name);
+			if (flag)
+			{
+				e.NewValue = CheckState.Checked;
+			}
+		}
+
+		private void ToolStripButton1Click(object sender, EventArgs e)
+		{
+			for (int i = 0; i < this.checkedListBox.Items.Count; i++)
+			{
+				this.grid.MainGrid.Columns[((ColumnCheckObject)this.checkedListBox.Items[i]).Index].Visible = this.checkedListBox.GetItemChecked(i);
+			}
+			this.DialogResult = DialogResult.OK;
+		}
+
+		private void ToolStripButton2Click(object sender, EventArgs e)
+		{
+			this.DialogResult = DialogResult.Cancel;
+		}
+
         /// <summary>
         /// 컬럼별로 구분짓기위해 별도로 struct를 생성하였다
         /// </summary>

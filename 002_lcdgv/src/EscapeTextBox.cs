@@ -29,5 +29,35 @@ namespace lcdgv
             }
             return result;
         }
+
+        /// <summary>
+        /// Mono hands the box's Escape to KeyDown and not to ProcessDialogKey, so it is raised here
+        /// too.
+        /// </summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Escape)
+            {
+                this.OnEscapePressed();
+                return;
+            }
+            base.OnKeyDown(e);
+        }
+
+        /// <summary>
+        /// Adds a handler for Escape.
+        /// </summary>
+        public void n(EventHandler handler)
+        {
+            this.escapePressed += handler;
+        }
+
+        private void OnEscapePressed()
+        {
+            if (this.escapePressed != null)
+            {
+                this.escapePressed(this, EventArgs.Empty);
+            }
+        }
 	}
 }

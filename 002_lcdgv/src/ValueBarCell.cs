@@ -9,7 +9,7 @@ namespace lcdgv
 	/// Draws an int as a horizontal bar filling value% of the cell width, with the signed number
 	/// drawn on top; 50 fills half, -50 fills half in red.
 	/// </summary>
-	internal sealed class ValueBarCell : DataGridViewImageCell
+	public sealed class ValueBarCell : DataGridViewImageCell
 	{
 		/// <summary>
 		/// Every value formats to a blank 1x1 image so the base image cell paints nothing of its
@@ -30,9 +30,8 @@ namespace lcdgv
             {
                 num = num * -1;
             }
-            // Values above 100 give a fraction above 1, so the bar runs past the cell's right
-            // edge.
-            float num2 = (float)num / 100f;
+            // Values above 100 fill the whole cell.
+            float num2 = Math.Min((float)num / 100f, 1f);
 			Brush brush2 = new SolidBrush(cellStyle.ForeColor);
 			// Content foreground is left out so the base paints only background and borders under
 			// the bar.
@@ -40,9 +39,8 @@ namespace lcdgv
 			bool flag2 = (double)num2 > 0.0;
 			if (flag2)
 			{
-				// Width is reduced by 4 for the 2px inset; a cell of width 100 at 3% gives -1, a
-				// negative width.
-				graphics.FillRectangle(new SolidBrush((shown > 0) ? positiveColor : negativeColor), cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32((float)cellBounds.Width * num2 - 4f), cellBounds.Height - 4);
+				// Width is reduced by 4 for the 2px inset, and never below 0.
+				graphics.FillRectangle(new SolidBrush((shown > 0) ? positiveColor : negativeColor), cellBounds.X + 2, cellBounds.Y + 2, Math.Max(Convert.ToInt32((float)cellBounds.Width * num2 - 4f), 0), cellBounds.Height - 4);
 				graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush2, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
 			}
 			else

@@ -298,9 +298,9 @@ namespace lcdgv {
 				string strViewOrder = string.Empty;
 				if ( !string.IsNullOrEmpty( SortedColumnName ) )
 					strViewOrder = string.Format( "{0} {1}", SortedColumnName, ( SortStyle == ListSortDirection.Ascending ) ? "ASC" : "DESC" );
-				// Without a selection every row of the underlying table is copied, ignoring the
-				// grid filter, and in the current sort order. Assumes the source is a DataTable.
-				drRows = ( _bs.DataSource as DataTable ).Select( string.Empty, strViewOrder );//Order always
+				// Without a selection the rows the grid filter shows are copied, in the current
+				// sort order. Assumes the source is a DataTable.
+				drRows = ( _bs.DataSource as DataTable ).Select( _bs.Filter, strViewOrder );//Order always
 			}
 			//Add Rows
 			foreach ( DataRow dr in drRows ) {
@@ -429,6 +429,8 @@ namespace lcdgv {
 				mySearchCaption.Text = dgwMain.Columns[dgwMain.CurrentCell.ColumnIndex].HeaderText;
 				SearchColName = dgwMain.Columns[dgwMain.CurrentCell.ColumnIndex].Name;
 				SearchColType = dgwMain.Columns[dgwMain.CurrentCell.ColumnIndex].ValueType;
+				// Mono leaves a bound column's ValueType empty; the bound field's type stands in.
+				if ( SearchColType == null ) SearchColType = _bs.GetItemProperties( null )[SearchColName].PropertyType;
 				mySearchBox.Text = FilterText;
 				searchToolStrip.Visible = true;
 				bSearchBoxIsOpened = true;

@@ -6,14 +6,13 @@ public sealed class ItemSequence : List<SequenceItem>
     {
         SequenceItem found = default;
 
-        // The name is lowercased but stored names are not, so matching needs stored names in
-        // lowercase; a null name throws.
+        // A null name throws.
         name = name.ToLower();
 
         foreach (SequenceItem item in this)
         {
             found = item;
-            if (found.Name == name)
+            if (found.Name.ToLower() == name)
             {
                 return found;
             }

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 
-public sealed class NamedItemList : List<NamedValue>
+public sealed class NamedItemList : List<NamedSetting>
 {
     /// <summary>
     /// Duplicate names are not checked; each call appends a new entry.
     /// </summary>
-    public void AddNamed(string name, Payload payload)
+    public void AddNamed(string name, SettingValue payload)
     {
-        Add(new NamedValue(name, payload));
+        Add(new NamedSetting(name, payload));
     }
 }

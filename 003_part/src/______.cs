@@ -25,24 +25,23 @@ internal sealed class EntryContainer
     }
 }
 
-public sealed class EntryCollection : List<KeyedEntry>
+public sealed class EntryCollection : List<LookupKey>
 {
     /// <summary>
-    /// Returns the first entry whose key equals the lowercased key, so with duplicates the earliest
-    /// one wins.
+    /// Returns the first entry whose lowercased key equals the lowercased key, so with duplicates
+    /// the earliest one wins.
     /// </summary>
-    public KeyedEntry FindByKey(string key)
+    public LookupKey FindByKey(string key)
     {
-        KeyedEntry entry = default;
+        LookupKey entry = default;
 
-        // Only the search key is lowercased; stored keys are compared as they stand, so an entry
-        // whose key has capitals is never found. A null key throws here.
+        // A null key throws here.
         key = key.ToLower();
 
-        foreach (KeyedEntry item in this)
+        foreach (LookupKey item in this)
         {
             entry = item;
-            if (entry.Key == key)
+            if (entry.LowerKey == key)
             {
                 return entry;
             }

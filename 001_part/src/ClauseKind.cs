@@ -1,0 +1,11 @@
+/// <summary>
+/// kind of a filter clause
+/// </summary>
+public enum ClauseKind
+{
+    BracketOpen,
+    BracketClose,
+    And,
+    Or,
+    Field
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Globalization;
+
+/// <summary>
+/// constant value of a query
+/// </summary>
+public class LiteralValue
+{
+    public readonly object Value;
+
+    public LiteralValue(object value)
+    {
+        Value = value;
+    }
+
+    /// <summary>
+    /// SQL literal of the value; a string is quoted with ' doubled
+    /// </summary>
+    public string GetString()
+    {
+        if (Value is string)
+        {
+            return "'" + GetEueryString() + "'";
+        }
+        return GetEueryString();
+    }
+
+    /// <summary>
+    /// SQL literal of the value without quotes, for like
+    /// </summary>
+    public string GetEueryString()
+    {
+        return Convert.ToString(Value, CultureInfo.InvariantCulture).Replace("'", "''");
+    }
+}

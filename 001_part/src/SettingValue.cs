@@ -1,0 +1,8 @@
+/// <summary>
+/// sort direction of a query setting
+/// </summary>
+public enum SettingValue
+{
+    Ascending,
+    Descending
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// kind of value a column holds
+/// </summary>
+public enum ValueKind
+{
+}
