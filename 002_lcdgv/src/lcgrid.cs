@@ -212,10 +212,16 @@ namespace lcdgv {
 				DataGridViewColumnCollection DataGridColumns = dgwMain.Columns;
 				//Col
 				DataGridViewColumn LastDisplayedColumn = DataGridColumns.GetLastColumn( DataGridViewElementStates.Visible, DataGridViewElementStates.None );
+				// Mono gives no column here; the visible column last on screen stands in.
+				if ( LastDisplayedColumn == null )
+					foreach ( DataGridViewColumn dgc in DataGridColumns )
+						if ( dgc.Visible && ( LastDisplayedColumn == null || dgc.DisplayIndex > LastDisplayedColumn.DisplayIndex ) )
+							LastDisplayedColumn = dgc;
 				IsLastVisibleCol = LastDisplayedColumn.Index == dgwMain.CurrentCell.ColumnIndex;
 				//Row
 				int DisplayRowQtty = dgwMain.DisplayedRowCount( true ); // visible rows of the control not the complete Rows
-				int FirstDisplayedRow = dgwMain.FirstDisplayedCell.RowIndex;
+				// Mono keeps no FirstDisplayedCell; the first shown scrolling row stands in.
+				int FirstDisplayedRow = ( dgwMain.FirstDisplayedCell != null ) ? dgwMain.FirstDisplayedCell.RowIndex : dgwMain.FirstDisplayedScrollingRowIndex;
 				// Counts partially shown rows too, e.g. the first shown row is 10 and 5 rows are
 				// shown, so the last shown row is 14.
 				int LastDisplayedRow  = FirstDisplayedRow + DisplayRowQtty - 1;
