@@ -28,14 +28,14 @@ internal sealed class IniFile
         foreach (var fileLine in File.ReadAllLines(m_FileName))
         {
             var line = fileLine.Trim();
+            var equals = line.IndexOf('=');
             if (line.StartsWith("[") && line.EndsWith("]"))
             {
                 inSection = String.Equals(line.Substring(1, line.Length - 2).Trim(), section, StringComparison.OrdinalIgnoreCase);
             }
-            else if (inSection && line.IndexOf('=') > 0
-                && String.Equals(line.Substring(0, line.IndexOf('=')).Trim(), key, StringComparison.OrdinalIgnoreCase))
+            else if (inSection && equals > 0 && String.Equals(line.Substring(0, equals).Trim(), key, StringComparison.OrdinalIgnoreCase))
             {
-                return line.Substring(line.IndexOf('=') + 1).Trim();
+                return line.Substring(equals + 1).Trim();
             }
         }
 
