@@ -18,11 +18,6 @@ public class InstallTests
         }
     }
 
-    internal static string RecordedAccessPath(string dbPath)
-    {
-        return Info(dbPath, "AccessPath");
-    }
-
     private static InstallerForm Wizard(string dbPath)
     {
         var form = new InstallerForm();
@@ -79,7 +74,7 @@ public class InstallTests
         {
             var asked = Ui.Answer(() => Ui.Call(form, "RunInstall", ""), Ui.Folder(accessPath));
             Assert.Equal(2, asked.Count);
-            Assert.Equal(accessPath, RecordedAccessPath(dbPath));
+            Assert.Equal(accessPath, Info(dbPath, "AccessPath"));
             var store = new SettingsStore();
             string saved;
             Assert.True(store.Load());

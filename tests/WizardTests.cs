@@ -124,7 +124,7 @@ public class WizardTests
 
         box.Text = accessPath;
         Ui.Answer(() => Ui.Click(Ui.Get<Button>(form, "btnRetry")), Ui.Result(DialogResult.OK));
-        Assert.Equal(accessPath, InstallTests.RecordedAccessPath(dbPath));
+        Assert.Equal(accessPath, InstallTests.Info(dbPath, "AccessPath"));
 
         foreach (var button in new[] { "btnExit", "btnCancel" })
         {
