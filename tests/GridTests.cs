@@ -67,8 +67,8 @@ public class GridTests : IDisposable
         }
         else
         {
-            // Mono's own OnCellMouseDown finds no cell for a row header: the handler is called.
-            Ui.Call(grid, "DataGridOnCellMouseDown", grid.MainGrid, e);
+            var header = grid.MainGrid.GetRowDisplayRectangle(row, false);
+            Ui.Call(grid.MainGrid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 2, header.Y + 2, 0));
         }
     }
 
@@ -263,13 +263,17 @@ public class GridTests : IDisposable
     [Fact]
     public void EnterMovesRightAndRaisesTheEndOfGridEventAtTheLastCell()
     {
-        grid.UseMoveCursorRightAfterEnterKeyPress = true;
         grid.MainGrid.Columns["Active"].Visible = false;
         var ends = 0;
         grid.AfterEnterKeyPressInEndOfGrid += (sender, e) => ends++;
 
         Press(Keys.Return);
+        Assert.Equal(0, grid.MainGrid.CurrentCell.ColumnIndex);
+        Assert.Equal("Alpha", Current());
+        grid.UseMoveCursorRightAfterEnterKeyPress = true;
+        Press(Keys.Return);
         Assert.Equal(2, grid.MainGrid.CurrentCell.ColumnIndex);
+        Assert.Equal("Alpha", Current());
         source.Position = 2;
         grid.SetColumnIndex(4);
         Press(Keys.Return);

@@ -36,6 +36,11 @@ namespace lcdgv
 		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
 		protected override bool ProcessDataGridViewKey(KeyEventArgs e)
 		{
+			// Mono processes a key that a KeyDown handler has already handled; .NET does not.
+			if (e.Handled)
+			{
+				return true;
+			}
 			// Without this branch, Shift+Space selects the whole row instead of typing a space.
 			if (e.Shift && e.KeyCode == Keys.Space)
 			{

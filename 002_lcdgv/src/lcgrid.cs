@@ -849,6 +849,14 @@ namespace lcdgv {
 			foreach ( DataGridViewColumn dgc in dgwMain.Columns )
 				dgc.Visible = true;
 		}
+		private void MainGridMouseDown(object sender, MouseEventArgs e)
+		{
+			// Mono raises no CellMouseDown for a row header, so the click is handed on here; .NET
+			// raises it itself.
+			DataGridView.HitTestInfo hti = dgwMain.HitTest( e.X, e.Y );
+			if ( Type.GetType( "Mono.Runtime" ) != null && hti.Type == DataGridViewHitTestType.RowHeader )
+				DataGridOnCellMouseDown( sender, new DataGridViewCellMouseEventArgs( -1, hti.RowIndex, e.X, e.Y, e ) );
+		}
 		private void DataGridOnCellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
 		{
 			if ( e.ColumnIndex == -1 && e.RowIndex != -1 && AllowSelectRows && AllowRowHeaderClickForSelectRows ) {
@@ -1007,6 +1015,7 @@ namespace lcdgv {
 			this.dgwMain.RowPostPaint += new DataGridViewRowPostPaintEventHandler( this.MainGridAfterRowPaint );
 			this.dgwMain.KeyDown += new KeyEventHandler( this.DataGridViewKeyDown );
 			this.dgwMain.KeyPress += new KeyPressEventHandler( this.DataGridViewKeyPress );
+			this.dgwMain.MouseDown += new MouseEventHandler( this.MainGridMouseDown );
 			this.dgwMain.MouseUp += new MouseEventHandler( this.MainGridMouseUp );
 			// 
 			// searchToolStrip
