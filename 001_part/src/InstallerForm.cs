@@ -375,7 +375,17 @@ internal sealed class InstallerForm : Form
             TabControl1.ShowPage(Page1);
             return;
         }
-        if (!UpdateRecords(db, dbPath))
+        Boolean updated = false;
+        try
+        {
+            updated = UpdateRecords(db, dbPath);
+        }
+        catch (Exception erre)
+        {
+            // The Close below drops the uncommitted transaction, so nothing of this run is kept.
+            System.Windows.Forms.MessageBox.Show(String.Format("Error updating the records : {0}", erre.Message), "SA Install Monitor", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+        if (!updated)
         {
             db.Close();
             TabControl1.ShowPage(Page1);
@@ -613,13 +623,14 @@ internal sealed class InstallerForm : Form
             }
             while (insmdmr.MoveNext() == true);
 
-            // A failed export write is ignored, and the delete below still runs.
+            // A failed export write returns before the delete, so no record is lost unexported.
             try
             {
                 File.WriteAllText(String.Format(StringTable.Get(-1006779314), AppendSlash(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) + StringTable.Get(-1006779290), mcdt), sb.ToString());
             }
             catch
             {
+                return;
             }
         }
         string[] clearFilter = new string[1];
