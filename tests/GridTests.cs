@@ -145,6 +145,7 @@ public class GridTests : IDisposable
         grid.SetColumnIndex(1);
         Type('t');
         Ui.Wait(600);
+        Assert.Equal("Active = true", source.Filter);
         Assert.Equal(new[] { "Alpha", "Gamma" }, Shown());
         Search("maybe");
         Assert.Equal(new[] { "Alpha", "Gamma" }, Shown());

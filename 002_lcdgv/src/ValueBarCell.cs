@@ -40,7 +40,9 @@ namespace lcdgv
 			if (flag2)
 			{
 				// Width is reduced by 4 for the 2px inset, and never below 0.
-				graphics.FillRectangle(new SolidBrush((shown > 0) ? positiveColor : negativeColor), cellBounds.X + 2, cellBounds.Y + 2, Math.Max(Convert.ToInt32((float)cellBounds.Width * num2 - 4f), 0), cellBounds.Height - 4);
+				Brush brush = new SolidBrush((shown > 0) ? positiveColor : negativeColor);
+				graphics.FillRectangle(brush, cellBounds.X + 2, cellBounds.Y + 2, Math.Max(Convert.ToInt32((float)cellBounds.Width * num2 - 4f), 0), cellBounds.Height - 4);
+				brush.Dispose();
 				graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush2, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
 			}
 			else
@@ -50,13 +52,16 @@ namespace lcdgv
 				bool flag3 = base.DataGridView.CurrentRow != null && base.DataGridView.CurrentRow.Index == rowIndex;
                 if (flag3)
                 {
-                    graphics.DrawString(shown.ToString() + "%", cellStyle.Font, new SolidBrush(cellStyle.SelectionForeColor), (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
+                    Brush brush3 = new SolidBrush(cellStyle.SelectionForeColor);
+                    graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush3, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
+                    brush3.Dispose();
                 }
                 else
                 {
                     graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush2, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
                 }
             }
+            brush2.Dispose();
         }
 
 		public ValueBarCell()

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
+using System.Globalization;
 
 namespace lcdgv {
 	public class LCGrid : UserControl {
@@ -53,7 +54,7 @@ namespace lcdgv {
 		public LCGrid() {
 			InitializeComponent();
 			PrimaryGUIDKeyName = "gid";
-			tmDelay = new Timer();
+			tmDelay = new Timer( components );
 			tmDelay.Interval = 400;
 			tmDelay.Enabled = false;
 			tmDelay.Tick += new EventHandler( OnTimedEvent );
@@ -500,9 +501,9 @@ namespace lcdgv {
 				// Only t, true, f and false are understood; any other text leaves the current
 				// filter as it is.
 				if ( strValue.ToLower() == "t" || strValue.ToLower() == "true" )
-					strValue = "1";
+					strValue = "true";
 				else if ( strValue.ToLower() == "f" || strValue.ToLower() == "false" ) {
-					strValue = "0";
+					strValue = "false";
 				} else return;
 				strFilter += string.Format( "{0} = {1}", SearchColName, strValue );
 			} else if( SearchColType == typeof( decimal ) || 
@@ -510,10 +511,11 @@ namespace lcdgv {
 					 )
 			{
 				// A comma is turned into a dot so that "12,5" becomes the DataView literal 12.5.
-				// The text is not validated, so a bad value makes the filter throw, and the catch
-				// below leaves the current filter as it is.
+				// Text that is not a number leaves the current filter as it is.
+				decimal dValue;
 				strValue = strValue.Replace( ",", "." );
-				strFilter += string.Format( "{0} = {1}", SearchColName, strValue );
+				if ( !decimal.TryParse( strValue, NumberStyles.Number, CultureInfo.InvariantCulture, out dValue ) ) return;
+				strFilter += string.Format( "{0} = {1}", SearchColName, dValue.ToString( CultureInfo.InvariantCulture ) );
 			}
 			else if ( SearchColType == typeof( DateTime ) ) {
 				DateTime dtDate;
@@ -603,27 +605,28 @@ namespace lcdgv {
 				g.FillRectangle( brush, rect.Left + 3, 
 					                    rect.Top + 1, 
 										dgwMain.RowHeadersWidth - 5, rect.Height - 3 );
-				e.Graphics.DrawLine( new Pen( Color.Gray ), rect.Left + 2, 
+				e.Graphics.DrawLine( Pens.Gray, rect.Left + 2, 
 						                                    rect.Top + rect.Height - 3, 
 															rect.Left + 2, e.RowBounds.Top );
-				e.Graphics.DrawLine( new Pen( Color.Gray ), e.RowBounds.Left + 2, 
+				e.Graphics.DrawLine( Pens.Gray, e.RowBounds.Left + 2, 
 															e.RowBounds.Top, 
 															e.RowBounds.Left + dgwMain.RowHeadersWidth - 3, 
 															e.RowBounds.Top );
-				e.Graphics.DrawLine( new Pen( Color.White ), e.RowBounds.Left + 2, 
+				e.Graphics.DrawLine( Pens.White, e.RowBounds.Left + 2, 
 															 e.RowBounds.Top + e.RowBounds.Height - 2, 
 															 e.RowBounds.Left + dgwMain.RowHeadersWidth - 2, 
 															 e.RowBounds.Top + e.RowBounds.Height - 2 );
-				e.Graphics.DrawLine( new Pen( Color.White ), e.RowBounds.Left + dgwMain.RowHeadersWidth - 2, e.RowBounds.Top, 
+				e.Graphics.DrawLine( Pens.White, e.RowBounds.Left + dgwMain.RowHeadersWidth - 2, e.RowBounds.Top, 
 															 e.RowBounds.Left + dgwMain.RowHeadersWidth - 2, 
 															 e.RowBounds.Top + e.RowBounds.Height - 2 );
 				
 				//Full Background
-				e.Graphics.FillRectangle( new SolidBrush( Color.FromArgb( 155, CustomBackColorSelection ) ), 
+				e.Graphics.FillRectangle( brush, 
 										  e.RowBounds.Left + dgwMain.RowHeadersWidth, 
 										  e.RowBounds.Top, 
 										  dgwMain.Width,
 										  e.RowBounds.Height);
+				brush.Dispose();
 			}
 		}
 		/// <summary>
@@ -810,6 +813,7 @@ namespace lcdgv {
 				return;
 			}
 			if ( dgwMain.DataSource != null ) {
+				if ( _bs != null ) _bs.PositionChanged -= new EventHandler( dsList_PositionChanged );
 				_bs = ( BindingSource ) dgwMain.DataSource;
 				_bs.PositionChanged += new EventHandler( dsList_PositionChanged );
 
