@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// The lookups of 003_part, with stored names in mixed case.
+/// The lookups of the item lists, with stored names in mixed case.
 /// </summary>
 public class ListTests
 {
