@@ -90,7 +90,7 @@ internal sealed class InstallerForm : Form
     /// </summary>
     private String ReadProjectPath()
     {
-        String rPT = String.Empty;
+        String projectPath = String.Empty;
         String pn = String.Format("{0}\\SA\\Tools\\WA\\Tools\\IEA.exe", AppendSlash(Environment.GetEnvironmentVariable("ProgramFiles")));
         //
         if (!File.Exists(pn)) {
@@ -108,14 +108,14 @@ internal sealed class InstallerForm : Form
         if (File.Exists(pn))
         {
             IniFile i = new IniFile(pn);
-            rPT = i.ReadValue("Web", "Project", String.Empty);
-            if (String.IsNullOrEmpty(rPT))
+            projectPath = i.ReadValue("Web", "Project", String.Empty);
+            if (String.IsNullOrEmpty(projectPath))
             {
-                rPT = i.ReadValue("WA", "Project", String.Empty);
+                projectPath = i.ReadValue("WA", "Project", String.Empty);
             }
         }
         //
-        return rPT;
+        return projectPath;
     }
     #endregion
     #region << form events >>
@@ -149,7 +149,7 @@ internal sealed class InstallerForm : Form
     /// Stops the repeating activation timer and clears the TopMost flag set at design time. Every
     /// user action calls this so the window stops being pulled forward.
     /// </summary>
-    private void TPM()
+    private void DisableActivation()
     { 
         if (cTmr.Enabled == true)
         {
@@ -177,11 +177,11 @@ internal sealed class InstallerForm : Form
     {
     }
     /// <summary>
-    /// cTmr repeats every 2 seconds until TPM disables it.
+    /// cTmr repeats every 2 seconds until DisableActivation disables it.
     /// </summary>
     private void cTmr_Tick(object sender, EventArgs e)
     {
-        TPM();
+        DisableActivation();
         BringWindowForward();
     }
     private void Form1_Shown(object sender, EventArgs e)
@@ -196,7 +196,7 @@ internal sealed class InstallerForm : Form
     }
     private void ExitWizard()
     {
-        TPM();
+        DisableActivation();
         CloseForm();
     }
     private void btnNext_Click(object sender, EventArgs e)
@@ -205,7 +205,7 @@ internal sealed class InstallerForm : Form
     }
     private void StartCheck()
     {
-        TPM();
+        DisableActivation();
         RunInstall(String.Empty);
     }
     private void pTxt_Browse(object sender, EventArgs e)
@@ -214,7 +214,7 @@ internal sealed class InstallerForm : Form
     }
     private void BrowseForFolder()
     {
-        TPM();
+        DisableActivation();
         using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
         {
             folderBrowserDialog.Description = "Please browse and select the folder containing the web files.";
@@ -228,7 +228,7 @@ internal sealed class InstallerForm : Form
     {
         // Disabled first so the unattended run happens only once.
         pTmr.Enabled = false;
-        TPM();
+        DisableActivation();
         RunInstall(String.Empty);
     }
     /// <summary>
@@ -266,13 +266,13 @@ internal sealed class InstallerForm : Form
             return;
         }
         //
-        String ffti = System.Diagnostics.FileVersionInfo.GetVersionInfo(String.Format("{0}siteadmin.asp", webPath)).ProductVersion;
+        String productVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(String.Format("{0}siteadmin.asp", webPath)).ProductVersion;
         //
         try
         {
             // The product version must be a plain invariant-culture decimal: "4.2" parses to 4.2,
             // while a dotted value such as "4.2.1" throws and returns to the first page.
-            upVer = Convert.ToDecimal(ffti, System.Globalization.CultureInfo.InvariantCulture);
+            upVer = Convert.ToDecimal(productVersion, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception ex)
         {
@@ -428,8 +428,8 @@ internal sealed class InstallerForm : Form
         }
         //
         int indx;
-        String cMPNT;
-        int fieldNo, cPCHC;
+        String tag;
+        int fieldNo, tagIndex;
         string[] flts, fieldFilters;
         String includeValue;
         char[] sep;
@@ -463,15 +463,15 @@ internal sealed class InstallerForm : Form
             String SameTG = rw["Same_Tags"].ToString();
             sep = ";".ToCharArray();
             tgt = SameTG.Split(sep);
-            for (cPCHC = 0; cPCHC < tgt.Length; ++cPCHC)
+            for (tagIndex = 0; tagIndex < tgt.Length; ++tagIndex)
             {
-                cMPNT = tgt[cPCHC];
+                tag = tgt[tagIndex];
                 // Empty segments are skipped, so "3;;5;" yields tags 3 and 5 only. A non-empty
                 // segment must parse as an int, because Convert.ToInt32 throws otherwise.
-                if (!String.IsNullOrEmpty(cMPNT))
+                if (!String.IsNullOrEmpty(tag))
                 {
                     flts = new string[3];
-                    flts[0] = String.Format("Same_Tags = {0}", Convert.ToInt32(cMPNT));
+                    flts[0] = String.Format("Same_Tags = {0}", Convert.ToInt32(tag));
                     // Single quotes are doubled so the value can sit inside the quoted filter
                     // literal, e.g. O'Neil becomes 'O''Neil'.
                     flts[1] = String.Format("iMFC = '{0}'", rw["iMFC"].ToString().Replace("'", "''"));
@@ -493,7 +493,7 @@ internal sealed class InstallerForm : Form
                         // filtered on that id instead of an insert.
                         indx = ors.Field("Unique_ID").AsInt();
                     }
-                    rcrd.Set("Same_Tags", ColumnRef.FromInt(Convert.ToInt32(cMPNT)));
+                    rcrd.Set("Same_Tags", ColumnRef.FromInt(Convert.ToInt32(tag)));
                     rcrd.Set("iMFC", ColumnRef.FromString(rw["iMFC"].ToString()));
                     rcrd.Set("InLE", ColumnRef.FromString(rw["InLE"].ToString()));
                     rcrd.Set("INTG", ColumnRef.FromString(rw["INTG"].ToString()));
@@ -540,7 +540,7 @@ internal sealed class InstallerForm : Form
                                 // different text. A missing key gives an empty string.
                                 if (!String.IsNullOrEmpty(rw["xFile1"].ToString()))
                                 {
-                                    includeValue = ini.ReadValue(rw["xFile1"].ToString(), String.Format(StringTable.Get(-1006779644), cMPNT), String.Empty);
+                                    includeValue = ini.ReadValue(rw["xFile1"].ToString(), String.Format(StringTable.Get(-1006779644), tag), String.Empty);
                                     fieldValue = fieldValue.Replace(String.Format(StringTable.Get(-1006779640), rw["xFile1"].ToString()), includeValue);
                                 }
                                 break;
@@ -598,18 +598,18 @@ internal sealed class InstallerForm : Form
     /// </summary>
     private void ExportAndClear(Database dba, String dbPath)
     {
-        ResultSet insmdmr;
+        ResultSet results;
         StringBuilder sb = null;
         // Minute resolution, "yyyyMMdd-HHmm". Two runs within the same minute produce the same
         // file name, and File.WriteAllText replaces the earlier export.
-        string mcdt = System.DateTime.Now.ToString("yyyyMMdd-HHmm");
-        List<int> mcins = new List<int>();
-        string[] imdg = new string[1];
-        imdg[0] = StringTable.Get(-1006779391);
+        string timestamp = System.DateTime.Now.ToString("yyyyMMdd-HHmm");
+        List<int> exportedIds = new List<int>();
+        string[] exportFilter = new string[1];
+        exportFilter[0] = StringTable.Get(-1006779391);
 
-        insmdmr = QueryRunner.Select(dba, StringTable.Get(-1006779798), QueryRunner.FilterBuilder.Build(imdg), null, null, 0, -1);
+        results = QueryRunner.Select(dba, StringTable.Get(-1006779798), QueryRunner.FilterBuilder.Build(exportFilter), null, null, 0, -1);
 
-        if (insmdmr != null)
+        if (results != null)
         {
             sb = new StringBuilder("Install Monitor Data Export");
             sb.AppendLine();
@@ -618,15 +618,15 @@ internal sealed class InstallerForm : Form
             do
             {
                 sb.AppendLine(String.Format("[{0}] [{1}] [{2}] [{3}]",
-                    insmdmr.Field("Unique_ID").AsInt(), insmdmr.Field("iMFC").AsString(), insmdmr.Field("INTG").AsString(), insmdmr.Field("Same_Tags").AsInt()));
-                mcins.Add(insmdmr.Field("Unique_ID").AsInt());
+                    results.Field("Unique_ID").AsInt(), results.Field("iMFC").AsString(), results.Field("INTG").AsString(), results.Field("Same_Tags").AsInt()));
+                exportedIds.Add(results.Field("Unique_ID").AsInt());
             }
-            while (insmdmr.MoveNext() == true);
+            while (results.MoveNext() == true);
 
             // A failed export write returns before the delete, so no record is lost unexported.
             try
             {
-                File.WriteAllText(String.Format(StringTable.Get(-1006779314), AppendSlash(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) + StringTable.Get(-1006779290), mcdt), sb.ToString());
+                File.WriteAllText(String.Format(StringTable.Get(-1006779314), AppendSlash(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) + StringTable.Get(-1006779290), timestamp), sb.ToString());
             }
             catch
             {
@@ -640,21 +640,21 @@ internal sealed class InstallerForm : Form
         sb = new StringBuilder("Install Monitor Record Export");
         sb.AppendLine();
         string[] selFilter, delFilter;
-        foreach (int inst in mcins)
+        foreach (int inst in exportedIds)
         {
             selFilter = new string[1];
             selFilter[0] = String.Format(StringTable.Get(-1006779532), inst.ToString());
-            insmdmr = QueryRunner.Select(dba, StringTable.Get(-1006779482), QueryRunner.FilterBuilder.Build(selFilter), null, null, 0, -1);
+            results = QueryRunner.Select(dba, StringTable.Get(-1006779482), QueryRunner.FilterBuilder.Build(selFilter), null, null, 0, -1);
             // Field rows are deleted only for ids that still had rows, and each id is exported
             // before its rows are deleted.
-            if (insmdmr != null)
+            if (results != null)
             {
                 do
                 {
                     sb.AppendLine(String.Format("[{0}] [{1}] [{2}] [{3}]",
-                        insmdmr.Field(StringTable.Get(-1006779465)).AsString(), insmdmr.Field(StringTable.Get(-1006779464)).AsString(), insmdmr.Field(StringTable.Get(-1006779447)).AsString(), insmdmr.Field(StringTable.Get(-1006779429)).AsString()));
+                        results.Field(StringTable.Get(-1006779465)).AsString(), results.Field(StringTable.Get(-1006779464)).AsString(), results.Field(StringTable.Get(-1006779447)).AsString(), results.Field(StringTable.Get(-1006779429)).AsString()));
                 }
-                while (insmdmr.MoveNext() == true);
+                while (results.MoveNext() == true);
                 //
                 delFilter = new string[1];
                 delFilter[0] = String.Format(StringTable.Get(-1006779532), inst.ToString());
@@ -663,7 +663,7 @@ internal sealed class InstallerForm : Form
         }
         try
         {
-            File.WriteAllText(String.Format(StringTable.Get(-1006779235), AppendSlash(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) + StringTable.Get(-1006779290), mcdt), sb.ToString());
+            File.WriteAllText(String.Format(StringTable.Get(-1006779235), AppendSlash(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) + StringTable.Get(-1006779290), timestamp), sb.ToString());
         }
         catch
         {
@@ -742,8 +742,8 @@ internal sealed class InstallerForm : Form
         int x;
         IniFile ini = new IniFile(String.Format("{0}.fts\\FTS.cfg", GetAppDirectory()));
         DataRow rw;
-        String TMPPath;
-        String hllc = ini.ReadValue("IUIS", "DocType", String.Empty);
+        String itemDocType;
+        String docType = ini.ReadValue("IUIS", "DocType", String.Empty);
         // An empty start page means nothing is launched after a successful run.
         strStartPage = ini.ReadValue(StringTable.Get(-1006778893), StringTable.Get(-1006778888), String.Empty);
         // Reads numbered entries starting at 1 and stops at the first missing or empty DocType
@@ -751,8 +751,8 @@ internal sealed class InstallerForm : Form
         // two rows load.
         for (x = 1; x > 0; x++)
         {
-            TMPPath = ini.ReadValue("IUIS", String.Format("DocType{0}", x), String.Empty);
-            if (String.IsNullOrEmpty(TMPPath))
+            itemDocType = ini.ReadValue("IUIS", String.Format("DocType{0}", x), String.Empty);
+            if (String.IsNullOrEmpty(itemDocType))
             {
                 break;
             }
@@ -760,14 +760,14 @@ internal sealed class InstallerForm : Form
             // This Guid exists only in the in-memory table. Database ids come from the running
             // maximum in UpdateRecords.
             rw["Unique_ID"] = System.Guid.NewGuid();
-            rw["iMFC"] = TMPPath;
+            rw["iMFC"] = itemDocType;
             rw["InLE"] = ini.ReadValue("IUIS", String.Format("Content{0}", x), String.Empty);
             rw["INTG"] = ini.ReadValue("IUIS", String.Format("Last{0}", x), String.Empty);
             rw["Same_Tags"] = ini.ReadValue("IUIS", String.Format("SameTags{0}", x), String.Empty);
             rw[StringTable.Get(-1006779730)] = ini.ReadValue("IUIS", String.Format(StringTable.Get(-1006778800), x), StringTable.Get(-1006774178));
             // The $$IUI$$ marker in every label is replaced by the single IUIS DocType value read
             // above.
-            rw["HIERARCHY1"] = ini.ReadValue("IUIS", String.Format("ChannelLabel{0}", x), String.Empty).Replace("$$IUI$$", hllc);
+            rw["HIERARCHY1"] = ini.ReadValue("IUIS", String.Format("ChannelLabel{0}", x), String.Empty).Replace("$$IUI$$", docType);
             rw[StringTable.Get(-1006779598)] = ini.ReadValue("IUIS", String.Format(StringTable.Get(-1006778733), x), StringTable.Get(-1006774178));
             rw[StringTable.Get(-1006779707)] = ini.ReadValue("IUIS", String.Format(StringTable.Get(-1006778697), x), String.Empty);
             rw[StringTable.Get(-1006779620)] = ini.ReadValue("IUIS", String.Format(StringTable.Get(-1006778673), x), String.Empty);
@@ -819,7 +819,7 @@ internal sealed class InstallerForm : Form
     }
     private void Retry()
     {
-        TPM();
+        DisableActivation();
         // The hidden access path is used only when it is visible. Otherwise detection runs again.
         RunInstall(txtAccessPath.Visible ? txtAccessPath.Text : String.Empty);
     }

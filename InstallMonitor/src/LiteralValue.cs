@@ -20,15 +20,15 @@ public class LiteralValue
     {
         if (Value is string)
         {
-            return "'" + GetEueryString() + "'";
+            return "'" + GetQueryString() + "'";
         }
-        return GetEueryString();
+        return GetQueryString();
     }
 
     /// <summary>
     /// SQL literal of the value without quotes, for like
     /// </summary>
-    public string GetEueryString()
+    public string GetQueryString()
     {
         return Convert.ToString(Value, CultureInfo.InvariantCulture).Replace("'", "''");
     }

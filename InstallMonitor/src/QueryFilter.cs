@@ -125,7 +125,7 @@ public sealed class QueryFilter : List<Clause>
                                 // *matchstring
                                 searchString.Append('%');
                             }
-                            searchString.Append(searchItem.Values[0].GetEueryString());
+                            searchString.Append(searchItem.Values[0].GetQueryString());
                             if (searchItem.QueryLogic == Operator.MatchRight
                                 || searchItem.QueryLogic == Operator.NeMatchRight
                                 || searchItem.QueryLogic == Operator.Match

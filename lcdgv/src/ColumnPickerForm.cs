@@ -73,7 +73,7 @@ namespace lcdgv
 		/// <summary>
 		/// The column to return to.
 		/// </summary>
-		public int af()
+		public int GetColumnIndex()
 		{
 			return this.indexValue;
 		}

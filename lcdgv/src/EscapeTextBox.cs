@@ -47,7 +47,7 @@ namespace lcdgv
         /// <summary>
         /// Adds a handler for Escape.
         /// </summary>
-        public void n(EventHandler handler)
+        public void AddEscapeHandler(EventHandler handler)
         {
             this.escapePressed += handler;
         }

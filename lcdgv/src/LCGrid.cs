@@ -58,7 +58,7 @@ namespace lcdgv {
 			tmDelay.Interval = 400;
 			tmDelay.Enabled = false;
 			tmDelay.Tick += new EventHandler( OnTimedEvent );
-			mySearchBox.n( new EventHandler( MySearchCloseOnClick ) );
+			mySearchBox.AddEscapeHandler( new EventHandler( MySearchCloseOnClick ) );
 			searchToolStrip.Visible = false;
 			dgwMain.AutoGenerateColumns = false;
 			bSearchBoxIsOpened = false;
@@ -846,7 +846,7 @@ namespace lcdgv {
 			// OK its result becomes the column to restore.
 			using ( ColumnPickerForm frmC = new ColumnPickerForm( this, SelectedColPosition, AlwaysVisibleColNames ) ){
 				if ( frmC.ShowDialog() == DialogResult.OK )
-					SelectedColPosition = frmC.af();
+					SelectedColPosition = frmC.GetColumnIndex();
 			}
 		}
 		private void ShowAllColumnsClick( object sender, EventArgs e ) {
