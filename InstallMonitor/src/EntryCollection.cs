@@ -33,20 +33,17 @@ public sealed class EntryCollection : List<LookupKey>
     /// </summary>
     public LookupKey FindByKey(string key)
     {
-        LookupKey entry = default;
-
         // A null key throws here.
         key = key.ToLower();
 
         foreach (LookupKey item in this)
         {
-            entry = item;
-            if (entry.LowerKey == key)
+            if (item.LowerKey == key)
             {
-                return entry;
+                return item;
             }
         }
-        // Returns default, not the last item seen, when no key matches or the list is empty.
+        // Returns default when no key matches or the list is empty.
         return default;
     }
 }

@@ -415,7 +415,6 @@ internal sealed class InstallerForm : Form
     #endregion
     private Boolean UpdateRecords(Database dba, String dbPath)
     {
-        DataRow rw = null;
         Record rcrd;
         String fieldValue, fieldName, fieldType;
         int lastId;
@@ -457,9 +456,8 @@ internal sealed class InstallerForm : Form
         // Each configured definition is written once per tag in its ';'-separated Same_Tags list.
         // All writes share one transaction, and it is committed only after every row and tag has
         // been handled.
-        foreach (System.Data.DataRow row in definitions.Rows)
+        foreach (System.Data.DataRow rw in definitions.Rows)
         {
-            rw = row;
             String SameTG = rw["Same_Tags"].ToString();
             sep = ";".ToCharArray();
             tgt = SameTG.Split(sep);
@@ -690,7 +688,6 @@ internal sealed class InstallerForm : Form
     /// </summary>
     private bool CopySupportFiles(String targetPath)
     {
-        bool copied = false;
         List<string> files = new List<string>();
         files.Add(StringTable.Get(-1006779209));
         files.Add(StringTable.Get(-1006779196));
@@ -716,12 +713,11 @@ internal sealed class InstallerForm : Form
                 catch (Exception ex)
                 {
                     System.Windows.Forms.MessageBox.Show(String.Format(StringTable.Get(-1006779040), ex.Message), "SA Install Monitor", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    return copied;
+                    return false;
                 }
             }
         }
-        copied = true;
-        return copied;
+        return true;
     }
     private bool LoadDefinitions()
     {

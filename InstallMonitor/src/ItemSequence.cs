@@ -4,17 +4,14 @@ public sealed class ItemSequence : List<SequenceItem>
 {
     public SequenceItem FindByName(string name)
     {
-        SequenceItem found = default;
-
         // A null name throws.
         name = name.ToLower();
 
         foreach (SequenceItem item in this)
         {
-            found = item;
-            if (found.Name.ToLower() == name)
+            if (item.Name.ToLower() == name)
             {
-                return found;
+                return item;
             }
         }
         return default;
@@ -26,20 +23,13 @@ public sealed class ItemSequence : List<SequenceItem>
     /// </summary>
     public SequenceItem FindFirstUnmarked()
     {
-        SequenceItem candidate = default, found = default;
-
         foreach (SequenceItem item in this)
         {
             if (!item.IsMarked)
             {
-                candidate = item;
-                break;
+                return item;
             }
         }
-        SequenceItem result = candidate;
-
-        found = result;
-
-        return found;
+        return default;
     }
 }

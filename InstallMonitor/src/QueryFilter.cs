@@ -56,17 +56,11 @@ public sealed class QueryFilter : List<Clause>
     /// <returns></returns>
     public string ToSql()
     {
-        Clause searchItem;
-        ClauseKind logicOperator;
-        Operator fieldLogicOperator;
         StringBuilder searchString = new StringBuilder();
 
-        foreach (var searchFieldItem in this)
+        foreach (var searchItem in this)
         {
-            searchItem = searchFieldItem;
-
-            logicOperator = searchItem.LogicOp;
-            switch (logicOperator)
+            switch (searchItem.LogicOp)
             {
                 case ClauseKind.BracketOpen:
                     searchString.Append('(');
@@ -83,8 +77,7 @@ public sealed class QueryFilter : List<Clause>
                 case ClauseKind.Field:
                     //fieldname
                     searchString.Append(" " + searchItem.Field + " ");
-                    fieldLogicOperator = searchItem.QueryLogic;
-                    switch (fieldLogicOperator)
+                    switch (searchItem.QueryLogic)
                     {
                         case Operator.Eq:
                             searchString.Append("= " + searchItem.Values[0].GetString());

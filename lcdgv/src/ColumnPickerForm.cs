@@ -37,8 +37,7 @@ namespace lcdgv
 		{
 			// Only managed disposal releases the designer container; base disposal runs in every
 			// case.
-			bool flag = disposing && this.components != null;
-			if (flag)
+			if (disposing && this.components != null)
 			{
 				this.components.Dispose();
 			}
@@ -81,8 +80,7 @@ namespace lcdgv
 		private void CheckedListBoxItemCheck(object sender, ItemCheckEventArgs e)
 		{
 			// A column that must stay visible can't be unchecked.
-			bool flag = e.NewValue == CheckState.Unchecked && this.columns.Contains(((ColumnCheckObject)this.checkedListBox.Items[e.Index]).Name);
-			if (flag)
+			if (e.NewValue == CheckState.Unchecked && this.columns.Contains(((ColumnCheckObject)this.checkedListBox.Items[e.Index]).Name))
 			{
 				e.NewValue = CheckState.Checked;
 			}

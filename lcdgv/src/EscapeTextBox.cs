@@ -16,18 +16,12 @@ namespace lcdgv
         /// </summary>
         protected override bool ProcessDialogKey(Keys keyData)
         {
-            bool flag = keyData == Keys.Escape;
-            bool result;
-            if (flag)
+            if (keyData == Keys.Escape)
             {
                 this.OnEscapePressed();
-                result = true;
+                return true;
             }
-            else
-            {
-                result = base.ProcessDialogKey(keyData);
-            }
-            return result;
+            return base.ProcessDialogKey(keyData);
         }
 
         /// <summary>

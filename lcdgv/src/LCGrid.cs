@@ -681,8 +681,7 @@ namespace lcdgv {
 				//Fast Search
 				if ( char.IsLetter( e.KeyChar ) || char.IsDigit( e.KeyChar ) || e.KeyChar == '.' || e.KeyChar == '%' )
 				{
-					char chTemp = e.KeyChar;
-					OpenSearch( chTemp.ToString() );
+					OpenSearch( e.KeyChar.ToString() );
 					e.Handled = true;
 				}
 			}

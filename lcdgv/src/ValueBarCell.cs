@@ -23,45 +23,42 @@ namespace lcdgv
 		protected override void Paint(Graphics graphics, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates elementState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts)
 		{
 			// A non-int value throws here; null paints as 0%.
-			int num = (value != null) ? ((int)value) : 0;
-			int shown = num;
-            bool flag = num<0;
-            if (flag)
+			int percent = (value != null) ? ((int)value) : 0;
+			int shown = percent;
+            if (percent<0)
             {
-                num = num * -1;
+                percent = percent * -1;
             }
             // Values above 100 fill the whole cell.
-            float num2 = Math.Min((float)num / 100f, 1f);
-			Brush brush2 = new SolidBrush(cellStyle.ForeColor);
+            float fill = Math.Min(percent / 100f, 1f);
+			Brush labelBrush = new SolidBrush(cellStyle.ForeColor);
 			// Content foreground is left out so the base paints only background and borders under
 			// the bar.
 			base.Paint(graphics, clipBounds, cellBounds, rowIndex, elementState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts & ~DataGridViewPaintParts.ContentForeground );
-			bool flag2 = (double)num2 > 0.0;
-			if (flag2)
+			if (fill > 0f)
 			{
 				// Width is reduced by 4 for the 2px inset, and never below 0.
-				Brush brush = new SolidBrush((shown > 0) ? positiveColor : negativeColor);
-				graphics.FillRectangle(brush, cellBounds.X + 2, cellBounds.Y + 2, Math.Max(Convert.ToInt32((float)cellBounds.Width * num2 - 4f), 0), cellBounds.Height - 4);
-				brush.Dispose();
-				graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush2, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
+				Brush barBrush = new SolidBrush((shown > 0) ? positiveColor : negativeColor);
+				graphics.FillRectangle(barBrush, cellBounds.X + 2, cellBounds.Y + 2, Math.Max(Convert.ToInt32(cellBounds.Width * fill - 4f), 0), cellBounds.Height - 4);
+				barBrush.Dispose();
+				graphics.DrawString(shown.ToString() + "%", cellStyle.Font, labelBrush, cellBounds.X + 6f, cellBounds.Y + 2);
 			}
 			else
 			{
 				// With no bar behind the label, the current row's label uses the selection colour
 				// so it stays readable on the highlight.
-				bool flag3 = base.DataGridView.CurrentRow != null && base.DataGridView.CurrentRow.Index == rowIndex;
-                if (flag3)
+                if (base.DataGridView.CurrentRow != null && base.DataGridView.CurrentRow.Index == rowIndex)
                 {
-                    Brush brush3 = new SolidBrush(cellStyle.SelectionForeColor);
-                    graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush3, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
-                    brush3.Dispose();
+                    Brush selectionBrush = new SolidBrush(cellStyle.SelectionForeColor);
+                    graphics.DrawString(shown.ToString() + "%", cellStyle.Font, selectionBrush, cellBounds.X + 6f, cellBounds.Y + 2);
+                    selectionBrush.Dispose();
                 }
                 else
                 {
-                    graphics.DrawString(shown.ToString() + "%", cellStyle.Font, brush2, (float)cellBounds.X + 6f, (float)cellBounds.Y + 2);
+                    graphics.DrawString(shown.ToString() + "%", cellStyle.Font, labelBrush, cellBounds.X + 6f, cellBounds.Y + 2);
                 }
             }
-            brush2.Dispose();
+            labelBrush.Dispose();
         }
 
 		public ValueBarCell()
