@@ -536,7 +536,7 @@ namespace lcdgv {
 				ScrollDataChanged.Invoke( this, null );
 			} catch {}
 		}
-		private void DataGridVewPaint( object sender, DataGridViewCellPaintingEventArgs e ) {
+		private void DataGridViewPaint( object sender, DataGridViewCellPaintingEventArgs e ) {
 			if ( e.RowIndex >= 0 && e.ColumnIndex >= 0 && dgwMain.Enabled == true ) {
 				// The painted row must be bound to a DataRowView whose row has a Guid column named
 				// PrimaryGUIDKeyName; otherwise the cast or lookup throws during painting. The
@@ -1013,7 +1013,7 @@ namespace lcdgv {
 			this.dgwMain.DataSourceChanged += new EventHandler( this.DataSourceChanged );
 			this.dgwMain.CellEnter += new DataGridViewCellEventHandler( this.DataGridOnCellEnter );
 			this.dgwMain.CellMouseDown += new DataGridViewCellMouseEventHandler( this.DataGridOnCellMouseDown );
-			this.dgwMain.CellPainting += new DataGridViewCellPaintingEventHandler( this.DataGridVewPaint );
+			this.dgwMain.CellPainting += new DataGridViewCellPaintingEventHandler( this.DataGridViewPaint );
 			this.dgwMain.ColumnHeaderMouseClick += new DataGridViewCellMouseEventHandler( this.DataGridOnColumnHeaderMouseClick );
 			this.dgwMain.RowPostPaint += new DataGridViewRowPostPaintEventHandler( this.MainGridAfterRowPaint );
 			this.dgwMain.KeyDown += new KeyEventHandler( this.DataGridViewKeyDown );

@@ -68,7 +68,7 @@ namespace lcdgv
 
 		private Color positiveColor = Color.FromArgb(141, 228, 137);
 
-		private Color negativeColor = Color.FromArgb(byte.MaxValue, 106, 106);
+		private Color negativeColor = Color.FromArgb(255, 106, 106);
 
 		private static Image emptyImage = new Bitmap(1, 1, PixelFormat.Format32bppArgb);
 	}
